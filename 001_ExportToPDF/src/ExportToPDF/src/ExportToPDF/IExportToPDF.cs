@@ -1,0 +1,10 @@
+using MigraDoc.DocumentObjectModel;
+using MigraDoc.DocumentObjectModel.Tables;
+
+namespace ExportToPDF
+{
+    public interface IExportToPDF
+    {
+        void ExportToPDF(Document DocMigra, Table tableLayout, string widgetData);
+    }
+}

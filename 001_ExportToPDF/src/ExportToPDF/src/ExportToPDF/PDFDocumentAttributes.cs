@@ -1,0 +1,11 @@
+namespace ExportToPDF
+{
+    public struct PDFDocumentAttributes
+    {
+        public string FileName;
+        public double? MarginTop;
+        public double? MarginLeft;
+        public double? MarginBottom;
+        public double? MarginRight;
+    }
+}

@@ -1,0 +1,10 @@
+namespace ExportToPDF
+{
+    public class PDFWidget
+    {
+        public string Namespace;
+        public string ClassName;
+
+        public string WidgetData;
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Diagnostics;
+using System.ServiceModel.Channels;
+using System.ServiceModel;
+using System.Web;
+using System.Net;
+
+public class IPAddress
+{
+    private static log4net.ILog Logger = log4net.LogManager.GetLogger("IPAddress ");
+
+    public static string GetIPAddress()
+    {
+        string strIP = "Error on IP Address";
+        try
+        {
+            OperationContext context = OperationContext.Current;
+            MessageProperties prop = context.IncomingMessageProperties;
+            RemoteEndpointMessageProperty endpoint = prop[RemoteEndpointMessageProperty.Name] as
+                                             RemoteEndpointMessageProperty;
+            strIP = endpoint.Address;
+        }
+        catch (Exception ex)
+        {
+            Logger.Warn("Message: " + ex.Message); Logger.Error("Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+        }
+        return strIP;
+    }
+
+    public static string GetClientIPAddress()
+    {
+        string strIP = "Error on IP Address";
+        try
+        {
+            HttpContext context = HttpContext.Current;
+            if (context != null)
+            {
+                string ipList = context.Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
+                if ((ipList == null) || (ipList == ""))
+                {
+                    strIP = context.Request.ServerVariables["REMOTE_ADDR"];
+                }
+                else
+                {
+                    char[] sep = new char[1];
+                    sep[0] = ',';
+                    string[] ipAddresses = ipList.Split(sep);
+                    if (ipAddresses.Length > 0)
+                    {
+                        strIP = Convert.ToString(ipAddresses[0]);
+                    }
+                }
+            }
+            else
+                strIP = GetIPAddress();
+        }
+        catch (Exception ex)
+        {
+            Logger.Warn("Message: " + ex.Message); Logger.Error("Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+        }
+        return strIP;
+    }
+}

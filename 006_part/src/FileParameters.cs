@@ -1,0 +1,13 @@
+namespace DALServiceData
+{
+
+    public class JSONFileParameters : FileParameters
+    {
+        public string JSONFile { get; set; }
+    }
+
+    public class ProcedureParameters : FileParameters 
+    {
+        public DatabaseParameters DatabaseParameters { get; set; }
+    }
+}
