@@ -1,5 +1,8 @@
 namespace DALServiceData
 {
+    public class FileParameters
+    {
+    }
 
     public class JSONFileParameters : FileParameters
     {

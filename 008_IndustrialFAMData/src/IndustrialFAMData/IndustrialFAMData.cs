@@ -84,7 +84,7 @@ namespace IndustrialDashboard
 
         public ExcelChunk GetExcelChunk(Stream document)
         {
-            return null;
+            return new ExcelChunk();
         }
         public object GetPDFChunk(Stream document)
         {

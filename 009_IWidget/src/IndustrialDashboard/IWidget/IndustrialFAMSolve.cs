@@ -212,9 +212,9 @@ namespace IndustrialDashboard
             return mts;
         }
 
-        public object GetExcelChunk(Stream document)
+        public ExcelChunk GetExcelChunk(Stream document)
         {
-            return null;
+            return new ExcelChunk();
         }
 
         public object GetPDFChunk(Stream document)

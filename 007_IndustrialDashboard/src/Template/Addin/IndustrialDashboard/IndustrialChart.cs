@@ -125,7 +125,7 @@ namespace IndustrialDashboard
             return objResObj;
         }
 
-        public object GetExcelChunk(System.IO.Stream document)
+        public ExcelChunk GetExcelChunk(System.IO.Stream document)
         {
             Logger.Warn(strSource, "GetExcelChunk() [NotImplementedException]");
             throw new NotImplementedException();
