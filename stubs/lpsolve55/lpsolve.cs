@@ -30,7 +30,11 @@ namespace lpsolve55
         {
             lock (lps)
             {
-                lps.Add(native_make_lp(rows, columns));
+                IntPtr lp = native_make_lp(rows, columns);
+                // At its own default the library reports every solve on standard output, where a host writes its answer:
+                // keep only critical messages.
+                native_set_verbose(lp, 1);
+                lps.Add(lp);
                 return lps.Count - 1;
             }
         }
@@ -85,6 +89,8 @@ namespace lpsolve55
 
         [DllImport(Library, EntryPoint = "make_lp")]
         static extern IntPtr native_make_lp(int rows, int columns);
+        [DllImport(Library, EntryPoint = "set_verbose")]
+        static extern void native_set_verbose(IntPtr lp, int verbose);
         [DllImport(Library, EntryPoint = "set_col_name")]
         static extern byte native_set_col_name(IntPtr lp, int column, string new_name);
         [DllImport(Library, EntryPoint = "get_col_name")]
