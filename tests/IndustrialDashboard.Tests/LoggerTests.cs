@@ -43,11 +43,21 @@ public class LoggerTests
         Logger.Info("ID_Test", "hello");
         Logger.Warn("", "no source");
         Logger.Error("ID_Test", "failed", new InvalidOperationException("boom"));
+        try
+        {
+            HttpContext.Current = new HttpContext(new Request("203.0.113.5"));
+            Logger.Info("ID_Test", "from a client");
+        }
+        finally
+        {
+            HttpContext.Current = null;
+        }
 
         string[] lines = memory.GetEvents().Select(e => e.RenderedMessage).ToArray();
         Assert.Contains("Source: ID_Test. IP Address: (Error on IP Address). Method: LinesCarrySourceMethodAndAddress. Message: [hello].", lines);
         Assert.Contains("Source: DALService. IP Address: (Error on IP Address). Method: LinesCarrySourceMethodAndAddress. Message: [no source].", lines);
         Assert.Contains(lines, line => line.StartsWith("Source: ID_Test. IP Address: (Error on IP Address). Method: LinesCarrySourceMethodAndAddress. Message: [failed], boom [Source: "));
+        Assert.Contains("Source: ID_Test. IP Address: (203.0.113.5). Method: LinesCarrySourceMethodAndAddress. Message: [from a client].", lines);
     }
 
     [Fact]

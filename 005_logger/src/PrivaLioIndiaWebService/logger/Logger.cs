@@ -9,11 +9,11 @@ using System.Net;
 public static class Logger
 {
     private static log4net.ILog Log = log4net.LogManager.GetLogger("");
-    private static string strIPAddress = IPAddress.GetClientIPAddress();
 
     public static void Debug(string Source, string Message)
     {
         string FileName = "";
+        string strIPAddress = "";
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
@@ -36,6 +36,7 @@ public static class Logger
     public static void Info(string Source, string Message)
     {
         string FileName = "";
+        string strIPAddress = "";
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
@@ -58,6 +59,7 @@ public static class Logger
     public static void Warn(string Source, string Message)
     {
         string FileName = "";
+        string strIPAddress = "";
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
@@ -80,6 +82,7 @@ public static class Logger
     public static void Warn(string Source, string Message, Exception exception)
     {
         string FileName = "";
+        string strIPAddress = "";
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
@@ -102,6 +105,7 @@ public static class Logger
     public static void Error(string Source, string Message, Exception exception)
     {
         string FileName = "";
+        string strIPAddress = "";
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
@@ -124,6 +128,7 @@ public static class Logger
     public static void Fatal(string Source, string Message, Exception exception)
     {
         string FileName = "";
+        string strIPAddress = "";
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
