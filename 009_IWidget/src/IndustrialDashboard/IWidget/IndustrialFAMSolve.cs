@@ -73,7 +73,7 @@ namespace IndustrialDashboard
                 List<object> restrictions = new List<object>();
                 for (int f = 0; f < numOfAIM; f++)
                 {
-                    if (table1[f]["maxAIM"] != null)
+                    if (table1[f]["minAIM"] != null || table1[f]["maxAIM"] != null)
                     {
                         row[0] = 0;
                         for (int c = 1; c < (numOfMaterials + 1); c++)
@@ -94,7 +94,8 @@ namespace IndustrialDashboard
                     }
                 
                 }
-                lpsolve.solve(lp);
+                if (lpsolve.solve(lp) != 0) // 0: optimal
+                    throw new UserException("The aims have no optimal mix of these materials.");
                 objectiveResult = lpsolve.get_objective(lp);
                 System.Diagnostics.Debug.WriteLine("Objective value: " + objectiveResult);
                 result = new double[numOfMaterials];
@@ -112,8 +113,9 @@ namespace IndustrialDashboard
                     matrix[j] = Convert.ToString(result[j]);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MsgLog = ex.Message;
             }
         }
 
@@ -194,7 +196,7 @@ namespace IndustrialDashboard
                 {
                     Dictionary<string, Object> dict = new Dictionary<string, Object>();
                     foreach (DataColumn col in dt.Columns)
-                        dict.Add(col.ColumnName, row[col]);
+                        dict.Add(col.ColumnName, row.IsNull(col) ? null : row[col]);
                     rows.Add(dict);
                 });
 
