@@ -80,4 +80,24 @@ public class IndustrialGridTests
         Assert.DoesNotContain("hidden", chunk.Workbook);
         Assert.Throws<UserException>(() => widget.GetExcelChunk(new MemoryStream(Encoding.UTF8.GetBytes("not json"))));
     }
+
+    [Fact]
+    public void GetExcelChunkEscapesTextAndSkipsAHiddenFirstColumn()
+    {
+        DataSet ds = new DataSet();
+        DataTable data = ds.Tables.Add();
+        data.Columns.Add("Key!nx", typeof(string));
+        data.Columns.Add("R&D", typeof(string));
+        data.Rows.Add("k1", "a < b & c");
+        data.Rows.Add("k2", "L2");
+        IWidget widget = new IndustrialGrid();
+        string json = new JavaScriptSerializer().Serialize(widget.GenerateResponse(ds));
+
+        string workbook = widget.GetExcelChunk(new MemoryStream(Encoding.UTF8.GetBytes(json))).Workbook;
+
+        Assert.Contains("<Data ss:Type=\"String\">R&amp;D</Data>", workbook);
+        Assert.Contains("<Data ss:Type=\"String\">a &lt; b &amp; c</Data>", workbook);
+        Assert.Contains("<Data ss:Type=\"String\">L2</Data>", workbook);
+        Assert.DoesNotContain("k1", workbook);
+    }
 }

@@ -473,11 +473,11 @@ namespace IndustrialDashboard
 
                                 if (value.IndexOf('!') != -1)
                                 {
-                                    Data.InnerHtml = value.Substring(0, value.IndexOf('!'));
+                                    Data.InnerText = value.Substring(0, value.IndexOf('!'));
                                 }
                                 else
                                 {
-                                    Data.InnerHtml = value;
+                                    Data.InnerText = value;
                                 }
                             }
                             else //Merged cell
@@ -488,7 +488,7 @@ namespace IndustrialDashboard
                                 DataHeader.Attributes.Add("ss:Type", "String");
                                 CellHeader.Attributes.Add("ss:Index", idxcol.ToString());
                                 CellHeader.Controls.Add(DataHeader);
-                                DataHeader.InnerHtml = value.Substring(0, value.IndexOf('@'));
+                                DataHeader.InnerText = value.Substring(0, value.IndexOf('@'));
                                 if ((CellHeader2 != null) && (DataHeader2.InnerHtml == DataHeader.InnerHtml))
                                 {
                                     merge = merge + 1;
@@ -523,7 +523,7 @@ namespace IndustrialDashboard
                                 {
                                     b = b - a;
                                 }
-                                DataHeader.InnerHtml = value.Substring(a, b);
+                                DataHeader.InnerText = value.Substring(a, b);
                                 RowHeader2.Controls.Add(CellHeader);
                             }
                             Table.Controls.Add(RowHeader);
@@ -545,7 +545,7 @@ namespace IndustrialDashboard
                     for (int k = iCols; k < oValues.Length; k++)
                     {
                         string sValue = oValues.GetValue(k).ToString().Trim();
-                        if (result) { cell = 0; } else { cell++; if (cell == iCols) { result = true; cell = 0; } }
+                        cell = (k - iCols) % iCols; if (cell == 0) { result = true; }
                         string sNoClick = oValues.GetValue(cell).ToString().Trim();
                         if (sNoClick.IndexOf("!nx") == -1)
                         {
@@ -589,7 +589,7 @@ namespace IndustrialDashboard
                             sValue = sValue.Replace("!GreenNoClick", "");
                             sValue = sValue.Replace("!OrangeNoClick", "");
 
-                            DataTemp.InnerHtml = sValue;
+                            DataTemp.InnerText = sValue;
                             if (IsNumeric(sValue))
                             {
                                 DataTemp.Attributes.Add("ss:Type", "Number");
