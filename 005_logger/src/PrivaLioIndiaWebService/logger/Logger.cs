@@ -17,8 +17,7 @@ public static class Logger
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
-            if (strIPAddress == "")
-                strIPAddress = IPAddress.GetClientIPAddress();
+            strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
             Log.Debug("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "].");
@@ -40,8 +39,7 @@ public static class Logger
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
-            if (strIPAddress == "")
-                strIPAddress = IPAddress.GetClientIPAddress();
+            strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
             Log.Info("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "].");
@@ -63,8 +61,7 @@ public static class Logger
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
-            if (strIPAddress == "")
-                strIPAddress = IPAddress.GetClientIPAddress();
+            strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
             Log.Warn("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "].");
@@ -86,8 +83,7 @@ public static class Logger
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
-            if (strIPAddress == "")
-                strIPAddress = IPAddress.GetClientIPAddress();
+            strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
             Log.Warn("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "], " + exception.Message);
@@ -109,8 +105,7 @@ public static class Logger
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
-            if (strIPAddress == "")
-                strIPAddress = IPAddress.GetClientIPAddress();
+            strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
             Log.Error("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "], " + exception.Message + " [Source: " + exception.Source + ". StackTrace: " + exception.StackTrace + "].");
@@ -132,8 +127,7 @@ public static class Logger
         try
         {
             FileName = new StackFrame(1).GetMethod().Name;
-            if (strIPAddress == "")
-                strIPAddress = IPAddress.GetClientIPAddress();
+            strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
             Log.Fatal("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "], " + exception.Message);
