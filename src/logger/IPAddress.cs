@@ -7,7 +7,7 @@ using System.Net;
 
 public class IPAddress
 {
-    private static log4net.ILog Logger = log4net.LogManager.GetLogger("IPAddress ");
+    private static log4net.ILog Log = log4net.LogManager.GetLogger("IPAddress ");
 
     public static string GetIPAddress()
     {
@@ -22,7 +22,7 @@ public class IPAddress
         }
         catch (Exception ex)
         {
-            Logger.Warn("Message: " + ex.Message); Logger.Error("Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+            Log.Warn("Message: " + ex.Message); Log.Error("Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
         }
         return strIP;
     }
@@ -56,7 +56,7 @@ public class IPAddress
         }
         catch (Exception ex)
         {
-            Logger.Warn("Message: " + ex.Message); Logger.Error("Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+            Log.Warn("Message: " + ex.Message); Log.Error("Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
         }
         return strIP;
     }

@@ -12,132 +12,132 @@ public static class Logger
 
     public static void Debug(string Source, string Message)
     {
-        string FileName = "";
+        string MethodName = "";
         string strIPAddress = "";
         try
         {
-            FileName = new StackFrame(1).GetMethod().Name;
+            MethodName = new StackFrame(1).GetMethod().Name;
             strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
-            Log.Debug("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "].");
+            Log.Debug("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: [" + Message + "].");
         }
         catch (Exception ex)
         {
             if (Log != null)
             {
-                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + Message + ", " + ex.Message);
-                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + Message + ", " + ex.Message);
+                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
             }
         }
     }
 
     public static void Info(string Source, string Message)
     {
-        string FileName = "";
+        string MethodName = "";
         string strIPAddress = "";
         try
         {
-            FileName = new StackFrame(1).GetMethod().Name;
+            MethodName = new StackFrame(1).GetMethod().Name;
             strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
-            Log.Info("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "].");
+            Log.Info("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: [" + Message + "].");
         }
         catch (Exception ex)
         {
             if (Log != null)
             {
-                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + Message + ", " + ex.Message);
-                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + Message + ", " + ex.Message);
+                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
             }
         }
     }
 
     public static void Warn(string Source, string Message)
     {
-        string FileName = "";
+        string MethodName = "";
         string strIPAddress = "";
         try
         {
-            FileName = new StackFrame(1).GetMethod().Name;
+            MethodName = new StackFrame(1).GetMethod().Name;
             strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
-            Log.Warn("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "].");
+            Log.Warn("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: [" + Message + "].");
         }
         catch (Exception ex)
         {
             if (Log != null)
             {
-                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + Message + ", " + ex.Message);
-                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + Message + ", " + ex.Message);
+                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
             }
         }
     }
 
     public static void Warn(string Source, string Message, Exception exception)
     {
-        string FileName = "";
+        string MethodName = "";
         string strIPAddress = "";
         try
         {
-            FileName = new StackFrame(1).GetMethod().Name;
+            MethodName = new StackFrame(1).GetMethod().Name;
             strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
-            Log.Warn("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "], " + exception.Message);
+            Log.Warn("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: [" + Message + "], " + exception.Message);
         }
         catch (Exception ex)
         {
             if (Log != null)
             {
-                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + Message + ", " + ex.Message);
-                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + Message + ", " + ex.Message);
+                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
             }
         }
     }
 
     public static void Error(string Source, string Message, Exception exception)
     {
-        string FileName = "";
+        string MethodName = "";
         string strIPAddress = "";
         try
         {
-            FileName = new StackFrame(1).GetMethod().Name;
+            MethodName = new StackFrame(1).GetMethod().Name;
             strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
-            Log.Error("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "], " + exception.Message + " [Source: " + exception.Source + ". StackTrace: " + exception.StackTrace + "].");
+            Log.Error("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: [" + Message + "], " + exception.Message + " [Source: " + exception.Source + ". StackTrace: " + exception.StackTrace + "].");
         }
         catch (Exception ex)
         {
             if (Log != null)
             {
-                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + Message + ", " + ex.Message);
-                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + Message + ", " + ex.Message);
+                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
             }
         }
     }
 
     public static void Fatal(string Source, string Message, Exception exception)
     {
-        string FileName = "";
+        string MethodName = "";
         string strIPAddress = "";
         try
         {
-            FileName = new StackFrame(1).GetMethod().Name;
+            MethodName = new StackFrame(1).GetMethod().Name;
             strIPAddress = IPAddress.GetClientIPAddress();
             if ((Source == null) || (Source == ""))
                 Source = "DALService";
-            Log.Fatal("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: [" + Message + "], " + exception.Message);
+            Log.Fatal("Source: " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: [" + Message + "], " + exception.Message);
         }
         catch (Exception ex)
         {
             if (Log != null)
             {
-                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + Message + ", " + ex.Message);
-                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + FileName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
+                Log.Warn("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + Message + ", " + ex.Message);
+                Log.Error("Source: [Logger], " + Source + ". IP Address: (" + strIPAddress + "). Method: " + MethodName + ". Message: " + ex.Message + " [Source: " + ex.Source + ". StackTrace: " + ex.StackTrace + "].");
             }
         }
     }
