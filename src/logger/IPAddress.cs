@@ -42,12 +42,10 @@ public class IPAddress
                 }
                 else
                 {
-                    char[] sep = new char[1];
-                    sep[0] = ',';
-                    string[] ipAddresses = ipList.Split(sep);
+                    string[] ipAddresses = ipList.Split(',');
                     if (ipAddresses.Length > 0)
                     {
-                        strIP = Convert.ToString(ipAddresses[0]);
+                        strIP = ipAddresses[0];
                     }
                 }
             }
