@@ -17,7 +17,7 @@ namespace FilteredIndustrialGrid
         private string _ddpSp;
         private string _ddpFilter;
  
-        protected pickerEnum _myEnum = pickerEnum.None;
+        protected pickerEnum _pickerChoice = pickerEnum.None;
 
         public enum pickerEnum
         {
@@ -80,11 +80,11 @@ namespace FilteredIndustrialGrid
         {
             get
             {
-                return _myEnum;
+                return _pickerChoice;
             }
             set
             {
-                _myEnum = value;
+                _pickerChoice = value;
             }
         }
 
@@ -215,7 +215,7 @@ namespace FilteredIndustrialGrid
 
                 "var url = '" + urlJs + "';\n" +
                 "var sProcedure = '" + HttpUtility.JavaScriptStringEncode(_storeProcedure) + "';\n" +
-                "var pickerChoice = '" + _myEnum + "';\n" +
+                "var pickerChoice = '" + _pickerChoice + "';\n" +
                 "var ddpSp = '" + HttpUtility.JavaScriptStringEncode(_ddpSp) + "';\n" +
                 "var ddpFilter = '" + HttpUtility.JavaScriptStringEncode(_ddpFilter) + "';\n" +
                 "var svcUrl = url + '/DALService.svc/CallProcedure';   \n" +
