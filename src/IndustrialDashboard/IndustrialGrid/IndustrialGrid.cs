@@ -75,9 +75,9 @@ namespace IndustrialDashboard
         {
             try
             {
-                string gtPattern = @"&#";
-                string gtReplace = @"&amp#";
-                Regex gtReg = new Regex(gtPattern);
+                string ampPattern = @"&#";
+                string ampReplace = @"&amp#";
+                Regex ampReg = new Regex(ampPattern);
 
                 string[,] toStringMatrix = new string[dt.Rows.Count + 1, dt.Columns.Count];
                 int index = 0; //Rows Index
@@ -97,12 +97,12 @@ namespace IndustrialDashboard
                         if (o.GetType().ToString() == "System.Double")
                         {
                             double nVal = (double)o;
-                            toStringMatrix[index, index2] = gtReg.Replace(nVal.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat), gtReplace);
+                            toStringMatrix[index, index2] = ampReg.Replace(nVal.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat), ampReplace);
                             index2++;
                         }
                         else
                         {
-                            toStringMatrix[index, index2] = gtReg.Replace(o.ToString().Trim(), gtReplace);
+                            toStringMatrix[index, index2] = ampReg.Replace(o.ToString().Trim(), ampReplace);
                             index2++;
                         }
                     }
@@ -128,12 +128,12 @@ namespace IndustrialDashboard
                 List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
                 Array.ForEach(dt.Select(), row =>
                 {
-                    Dictionary<string, object> hour = new Dictionary<string, object>();
+                    Dictionary<string, object> normalizedRow = new Dictionary<string, object>();
                     foreach (DataColumn col in dt.Columns)
                     {
-                        hour.Add(col.ColumnName, row[col]);
+                        normalizedRow.Add(col.ColumnName, row[col]);
                     }
-                    rows.Add(hour);
+                    rows.Add(normalizedRow);
                 });
 
                 return rows;
@@ -153,8 +153,7 @@ namespace IndustrialDashboard
         /// </summary>
         public object GenerateResponse(DataSet ds)
         {
-            IndustrialGrid newGrid = new IndustrialGrid(ds);
-            return newGrid;
+            return new IndustrialGrid(ds);
         }
 
         /// <summary>
@@ -390,8 +389,6 @@ namespace IndustrialDashboard
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 System.IO.StreamReader myReader = new System.IO.StreamReader(document);
 
-                Dictionary<string, object> deserializedObjectParams = new Dictionary<string, object>();
-
                 dictionary = serializer.Deserialize<Dictionary<string, object>>(myReader.ReadToEnd());
             }
             catch (Exception ex)
@@ -415,7 +412,7 @@ namespace IndustrialDashboard
 
                 string value = "";
                 int merge = 0;
-                bool idxrow = true;
+                bool evenRow = true;
 
                 int iCols = (int)dictionary["columns"];
                 System.Collections.ArrayList aValues = (System.Collections.ArrayList)dictionary["matrix"];
@@ -513,17 +510,17 @@ namespace IndustrialDashboard
                                 DataHeader = new System.Web.UI.HtmlControls.HtmlGenericControl("Data");
                                 DataHeader.Attributes.Add("ss:Type", "String");
                                 CellHeader.Controls.Add(DataHeader);
-                                int a = (value.IndexOf('@') + 1);
-                                int b = value.IndexOf('!');
-                                if (b == -1)
+                                int start = (value.IndexOf('@') + 1);
+                                int length = value.IndexOf('!');
+                                if (length == -1)
                                 {
-                                    b = value.Length - a;
+                                    length = value.Length - start;
                                 }
                                 else
                                 {
-                                    b = b - a;
+                                    length = length - start;
                                 }
-                                DataHeader.InnerText = value.Substring(a, b);
+                                DataHeader.InnerText = value.Substring(start, length);
                                 RowHeader2.Controls.Add(CellHeader);
                             }
                             Table.Controls.Add(RowHeader);
@@ -536,31 +533,23 @@ namespace IndustrialDashboard
                     HtmlGenericControl CellTemp = null;
                     HtmlGenericControl DataTemp = null;
 
-                    bool result = true;
+                    bool newRow = true;
                     int cell = 0;
-                    int segundos = -1;
-                    int minutos = -1;
                     merge = 0;
 
                     for (int k = iCols; k < oValues.Length; k++)
                     {
                         string sValue = oValues.GetValue(k).ToString().Trim();
-                        cell = (k - iCols) % iCols; if (cell == 0) { result = true; }
-                        string sNoClick = oValues.GetValue(cell).ToString().Trim();
-                        if (sNoClick.IndexOf("!nx") == -1)
+                        cell = (k - iCols) % iCols; if (cell == 0) { newRow = true; }
+                        string sColumnHeader = oValues.GetValue(cell).ToString().Trim();
+                        if (sColumnHeader.IndexOf("!nx") == -1)
                         {
-                            if (result)
+                            if (newRow)
                             {
                                 RowTemp = new System.Web.UI.HtmlControls.HtmlGenericControl("Row");
                                 Table.Controls.Add(RowTemp);
-                                result = false;
-                                segundos = 1;
-                                minutos = minutos + 1;
-                                if (idxrow) { idxrow = false; } else { idxrow = true; }
-                            }
-                            else
-                            {
-                                segundos++;
+                                newRow = false;
+                                if (evenRow) { evenRow = false; } else { evenRow = true; }
                             }
 
                             CellTemp = new System.Web.UI.HtmlControls.HtmlGenericControl("Cell");
@@ -568,19 +557,19 @@ namespace IndustrialDashboard
                             CellTemp.Controls.Add(DataTemp);
                             RowTemp.Controls.Add(CellTemp);
 
-                            if (sNoClick.IndexOf("!he") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DH"); }
-                            else if (idxrow)
+                            if (sColumnHeader.IndexOf("!he") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DH"); }
+                            else if (evenRow)
                             {
-                                if (sNoClick.IndexOf("!ac") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DPAC"); }
-                                else if (sNoClick.IndexOf("!al") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DPAL"); }
-                                else if (sNoClick.IndexOf("!ar") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DPAR"); }
+                                if (sColumnHeader.IndexOf("!ac") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DPAC"); }
+                                else if (sColumnHeader.IndexOf("!al") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DPAL"); }
+                                else if (sColumnHeader.IndexOf("!ar") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DPAR"); }
                                 else { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DPD"); }
                             }
                             else
                             {
-                                if (sNoClick.IndexOf("!ac") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DIAC"); }
-                                else if (sNoClick.IndexOf("!al") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DIAL"); }
-                                else if (sNoClick.IndexOf("!ar") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DIAR"); }
+                                if (sColumnHeader.IndexOf("!ac") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DIAC"); }
+                                else if (sColumnHeader.IndexOf("!al") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DIAL"); }
+                                else if (sColumnHeader.IndexOf("!ar") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DIAR"); }
                                 else { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DID"); }
                             }
                             if (sValue.IndexOf("!ft") != -1) { CellTemp.Attributes.Add("ss:StyleID", "IndustrialGrid.DCS"); }
@@ -636,9 +625,7 @@ namespace IndustrialDashboard
             try
             {
                 double retNum;
-                bool isNum = Double.TryParse(System.Convert.ToString(Expression), System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out retNum);
-
-                return isNum;
+                return Double.TryParse(System.Convert.ToString(Expression), System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out retNum);
             }
             catch (Exception)
             {
