@@ -53,11 +53,11 @@ namespace IndustrialDashboard
 
         #region Utilities
 
-        private void FillLinkDictionary(DataTable dt, ref Dictionary<int,string> l)
+        private void FillLinkDictionary(DataTable dt, ref Dictionary<int,string> links)
         {
             try
             {
-                if (l == null)
+                if (links == null)
                 {
                     link = new Dictionary<int, string>();
                 }
@@ -65,7 +65,7 @@ namespace IndustrialDashboard
                 {
                     foreach (DataRow row in dt.Rows)
                     {
-                        l.Add(Convert.ToInt32 (row.ItemArray[0]), Convert.ToString (row.ItemArray[1]));
+                        links.Add(Convert.ToInt32 (row.ItemArray[0]), Convert.ToString (row.ItemArray[1]));
                     }
                 }
             }
@@ -76,7 +76,7 @@ namespace IndustrialDashboard
             }
         }
 
-        private void FillStructObject(DataTable dt, string name, ref Dictionary<string, List<Dictionary<string, object>>> md)
+        private void FillStructObject(DataTable dt, string name, ref Dictionary<string, List<Dictionary<string, object>>> modelData)
         {
             try
             {
@@ -97,16 +97,16 @@ namespace IndustrialDashboard
 
                         for (int i = 0; i < row.ItemArray.Length; i++)
                         {
-                            rowStruct.Add(columnHeaderNames[i].ToString(), row.ItemArray[i]);
+                            rowStruct.Add(columnHeaderNames[i], row.ItemArray[i]);
                         }
 
                         tableStruct.Add(rowStruct);
                     }
-                    md.Add(name, tableStruct);
+                    modelData.Add(name, tableStruct);
                 }
                 else
                 {
-                    md.Add(name, null);
+                    modelData.Add(name, null);
                 }
             }
             catch (Exception ex)
@@ -121,8 +121,7 @@ namespace IndustrialDashboard
 
         public object GenerateResponse(DataSet ds)
         {
-            IndustrialChart objResObj = new IndustrialChart(ds);
-            return objResObj;
+            return new IndustrialChart(ds);
         }
 
         public ExcelChunk GetExcelChunk(System.IO.Stream document)
