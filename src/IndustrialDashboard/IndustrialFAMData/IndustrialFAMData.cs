@@ -41,7 +41,7 @@ namespace IndustrialDashboard
                 //Convert special character to unconverted value to avoid Load XML
                 string strSource = "&#";
                 string strTarget = "&amp#";
-                Regex r1 = new Regex(strSource);
+                Regex ampReg = new Regex(strSource);
 
 
                 string[,] arrStrings = new string[dt.Rows.Count + 1, dt.Columns.Count];
@@ -62,7 +62,7 @@ namespace IndustrialDashboard
                     // itemarray is an array of objects (distinct columns)
                     foreach (object o in dr.ItemArray)
                     {
-                        arrStrings[nRows, nCols] = r1.Replace(o.ToString().Trim(), strTarget);
+                        arrStrings[nRows, nCols] = ampReg.Replace(o.ToString().Trim(), strTarget);
                         nCols++;
                     }
                     nRows++;
@@ -78,8 +78,7 @@ namespace IndustrialDashboard
 
         public object GenerateResponse(DataSet ds)
         {
-            IndustrialFAMData response = new IndustrialFAMData(ds);
-            return response;
+            return new IndustrialFAMData(ds);
         }
 
         public ExcelChunk GetExcelChunk(Stream document)
