@@ -12,12 +12,12 @@ namespace IndustrialDashboard
     {
         double objectiveResult;
 
-        private List<Dictionary<string, Object>> table1
+        private List<Dictionary<string, Object>> aims
         {
             get;
             set;
         }
-        private List<Dictionary<string, Object>> table2 { get; set; }
+        private List<Dictionary<string, Object>> materials { get; set; }
         private string message { get; set; }
         string MsgLog = "";
         double[] result = null;
@@ -36,10 +36,10 @@ namespace IndustrialDashboard
             simplex();
         }
 
-        public IndustrialFAMSolve(List<Dictionary<string, Object>> AIMW, List<Dictionary<string, Object>> MATY)
+        public IndustrialFAMSolve(List<Dictionary<string, Object>> aims, List<Dictionary<string, Object>> materials)
         {
-            table1 = AIMW;
-            table2 = MATY;
+            this.aims = aims;
+            this.materials = materials;
             simplex();
         }
 
@@ -51,44 +51,41 @@ namespace IndustrialDashboard
                 lpsolve.Init(@"D:\Projects\NorriTix\1501AKS-ITD\1501_FerroAlloysModel\Bin");
                 //Declaration of variables
                 int lp;
-                int numOfAIM = table1.Count;
-                int numOfMaterials = table2.Count;
+                int numOfAIM = aims.Count;
+                int numOfMaterials = materials.Count;
 
                 lp = lpsolve.make_lp(0, numOfMaterials);
                 //Sets the column names
                 for (int c = 1; c < numOfMaterials+1; c++)
                 {
-                    lpsolve.set_col_name(lp,c, Convert.ToString(table2[c-1]["Name"]));
+                    lpsolve.set_col_name(lp,c, Convert.ToString(materials[c-1]["Name"]));
                 }
                 double[] row = new double[numOfMaterials + 1];
-                double[] varM = new double[numOfMaterials + 1];
-                varM[0] = 0;
+                double[] costs = new double[numOfMaterials + 1];
+                costs[0] = 0;
                 for (int i = 1; i < (numOfMaterials + 1); i++)
                 {
-                    varM[i] = Convert.ToDouble(table2[i-1]["Cost"]);
+                    costs[i] = Convert.ToDouble(materials[i-1]["Cost"]);
                 }
-                lpsolve.set_obj_fn(lp, varM);
+                lpsolve.set_obj_fn(lp, costs);
                 //Sets the restrictions
-                List<object> actives = new List<object>();
-                List<object> restrictions = new List<object>();
                 for (int f = 0; f < numOfAIM; f++)
                 {
-                    if (table1[f]["minAIM"] != null || table1[f]["maxAIM"] != null)
+                    if (aims[f]["minAIM"] != null || aims[f]["maxAIM"] != null)
                     {
                         row[0] = 0;
                         for (int c = 1; c < (numOfMaterials + 1); c++)
                         {
-                            string symbol = Convert.ToString(table1[f]["Symbol"]);
-                            var value = (table2[c - 1][symbol] != null)? Convert.ToDouble(table2[c - 1][symbol]) : 0;
-                            row[c] = value;
+                            string symbol = Convert.ToString(aims[f]["Symbol"]);
+                            row[c] = (materials[c - 1][symbol] != null)? Convert.ToDouble(materials[c - 1][symbol]) : 0;
                         }
-                        if (table1[f]["minAIM"] != null)
+                        if (aims[f]["minAIM"] != null)
                         {
-                            lpsolve.add_constraint(lp, row, lpsolve.lpsolve_constr_types.GE, Convert.ToDouble(table1[f]["minAIM"]));
+                            lpsolve.add_constraint(lp, row, lpsolve.lpsolve_constr_types.GE, Convert.ToDouble(aims[f]["minAIM"]));
                         }
-                        if (table1[f]["maxAIM"] != null)
+                        if (aims[f]["maxAIM"] != null)
                         {
-                            lpsolve.add_constraint(lp, row, lpsolve.lpsolve_constr_types.LE, Convert.ToDouble(table1[f]["maxAIM"]));
+                            lpsolve.add_constraint(lp, row, lpsolve.lpsolve_constr_types.LE, Convert.ToDouble(aims[f]["maxAIM"]));
                         }
                         row = new double[(numOfMaterials + 1)];
                     }
@@ -139,9 +136,9 @@ namespace IndustrialDashboard
                 lpsolve.solve(lp);
                 System.Diagnostics.Debug.WriteLine("Objective value: " + lpsolve.get_objective(lp));
 
-                double[] result = new double[2];
+                double[] result = new double[Ncol];
                 lpsolve.get_variables(lp, result);
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < Ncol; i++)
                 {
                     System.Diagnostics.Debug.WriteLine(lpsolve.get_col_name(lp, i + 1) + ": " + result[i]);
                 }
@@ -160,8 +157,8 @@ namespace IndustrialDashboard
                 {
                     if (ds.Tables[0].Columns.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     {
-                        table1 = GetNormalizedRows(ds.Tables[0]);
-                        table2 = GetNormalizedRows(ds.Tables[1]);
+                        aims = GetNormalizedRows(ds.Tables[0]);
+                        materials = GetNormalizedRows(ds.Tables[1]);
                     }
                     else
                     {
@@ -210,8 +207,7 @@ namespace IndustrialDashboard
 
         public Object GenerateResponse(DataSet ds)
         {
-            IndustrialFAMSolve mts = new IndustrialFAMSolve(ds);
-            return mts;
+            return new IndustrialFAMSolve(ds);
         }
 
         public ExcelChunk GetExcelChunk(Stream document)
